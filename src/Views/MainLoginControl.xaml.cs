@@ -1,0 +1,46 @@
+using LorleRix.Model;
+using LorleRix.ViewModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LorleRix.Views {
+    /// <summary>
+    /// Interaction logic for MainLoginControl.xaml
+    /// </summary>
+    public partial class MainLoginControl : UserControl {
+        /// <summary>
+        /// Defaults to null. The change callback passes each new context on to the view model.
+        /// </summary>
+        public static readonly DependencyProperty ViewContextProperty = DependencyProperty.Register("ViewContext",
+            typeof(ViewContext), typeof(MainLoginControl), new PropertyMetadata(null, viewContextChanged));
+
+        public ViewContext ViewContext {
+            get {
+                return (ViewContext)GetValue(ViewContextProperty);
+            }
+            set {
+                SetValue(ViewContextProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Forwards only on a reference change. A value that is not a ViewContext arrives as null.
+        /// </summary>
+        private static void viewContextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            if (e.NewValue != e.OldValue)
+                (d as MainLoginControl).updateViewModelViewContext(e.NewValue as ViewContext);
+        }
+
+        /// <summary>
+        /// DataContext must already be a MainLoginViewModel when ViewContext is set, or this cast
+        /// throws.
+        /// </summary>
+        private void updateViewModelViewContext(ViewContext viewContext) {
+            ((MainLoginViewModel)DataContext).ViewContext = viewContext;
+        }
+
+        public MainLoginControl() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using LorleRix.Model;
+using LorleRix.ViewModel.TabsViewModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LorleRix.Views.TabViews {
+    /// <summary>
+    /// Interaction logic for CampaignVIew.xaml
+    /// </summary>
+    public partial class CampaignVIew : UserControl {
+
+        /// <summary>
+        /// Defaults to null. The change callback passes each new context on to the view model.
+        /// </summary>
+        public static readonly DependencyProperty ViewContextProperty = DependencyProperty
+            .Register("ViewContext",typeof(ViewContext), typeof(CampaignVIew), 
+            new PropertyMetadata(null, viewContextChanged));
+
+        public ViewContext ViewContext {
+            get {
+                return (ViewContext)GetValue(ViewContextProperty);
+            }
+            set {
+                SetValue(ViewContextProperty, value);
+            }
+        }
+        
+        /// <summary>
+        /// Forwards only on a reference change. A value that is not a ViewContext arrives as null.
+        /// </summary>
+        private static void viewContextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            if (e.NewValue != e.OldValue) {
+                (d as CampaignVIew).updateViewModelViewContext(e.NewValue as ViewContext);
+            }
+        }
+
+        /// <summary>
+        /// DataContext must already be a CampaignViewModel when ViewContext is set, or this cast
+        /// throws.
+        /// </summary>
+        private void updateViewModelViewContext(ViewContext viewContext) {
+            ((CampaignViewModel)DataContext).ViewContext = viewContext;
+        }
+
+        public CampaignVIew() {
+            InitializeComponent();
+        }
+    }
+}
