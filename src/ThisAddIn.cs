@@ -261,6 +261,41 @@ namespace LorleRix
         }
         #endregion
 
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            try
+            {
+                Application.WorkbookActivate += Application_WorkbookActivate;
+                Application.WorkbookBeforeClose += Application_WorkbookBeforeClose;
+                Application.SheetChange += Application_SheetChange;
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in ThisAddIn Calss ThisAddIn_Startup method : \r\n" + ex);
+            }
+        }
+
+        /// <summary>
+        /// An edit on a registered workbook's campaign sheet is checked cell by cell.
+        /// </summary>
+        private void Application_SheetChange(object Sh, Range Target)
+        {
+            try
+            {
+                foreach (var data in WorkbooksDictionay.Values.ToList())
+                {
+                    if (data.CAMPSheetWrapper.GetSheet() == Sh)
+                    {
+                        new LorleRix.BusinessLogic.UpdateAndSyncManager().UpdateExcel(Target.Row, Target.Column, data.EmployeeID, data.CampUID);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in ThisAddIn Calss Application_SheetChange method : \r\n" + ex);
+            }
+        }
+
         private void ThisAddIn_Shutdown(object sender, EventArgs e)
         {
         }

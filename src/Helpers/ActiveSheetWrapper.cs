@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 using Excel = Microsoft.Office.Interop.Excel;
 using Evvavex.Core.Domain;
-using Evvavex.Core.Repositories;
 using Evvavex.Core.Configuration;
 using log4net;
 using LorleRix.Helpers;
-using LorleRix.Properties;
 using GalaSoft.MvvmLight.Messaging;
 using LorleRix.UIMessages;
 using System.Configuration;
@@ -194,14 +192,14 @@ namespace LorleRix.Helpers
         }
         /// <summary>
         /// Login flow: decide whether this is a first login, update DNCs, prepare and fill the
-        /// sheet, then record the sync. The local manager created here is a separate instance from
-        /// the one Utilities returns.
+        /// sheet, then record the sync. It works on the registered manager that Utilities returns,
+        /// so a failed sync's SyncedProperly = false is seen here.
         /// </summary>
         private async void Instance_OnLoginMessage(object sender, FirstLoginEvent e)
         {
             try
             {
-                PluginManager pluginManager = new PluginManager(_empId, _campId);
+                PluginManager pluginManager = Utilities.GetPluginManager(_empId, _campId);
                  
                 string   lastSyncTime = pluginManager.GetLastSyncTimeFromDB();
                 logger.Info("Last sync time value on login : " + lastSyncTime);
@@ -259,8 +257,6 @@ namespace LorleRix.Helpers
                         }
                         // This also re-protects the sheet and starts the periodic timer.
                         await UnprotectExcel(e.IsFirstLogin, e.IsValidSheet);
-                        // This is set on the cached manager from Utilities. The flag and sync time
-                        // below use the local manager created above.
                         Utilities.GetPluginManager(_empId, _campId).LastSyncDateTime = DateTime.UtcNow;
                         logger.Info(String.Format("Last Sync DateTime: {0}", DateTime.UtcNow));
                         DateTime utcTime = DateTime.UtcNow;

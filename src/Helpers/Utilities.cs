@@ -9,6 +9,9 @@ using Microsoft.Office.Core;
 using LorleRix.Model;
 using Evvavex.Core.BusinessLogic;
 using System.Windows.Forms;
+using System.Globalization;
+using Evvavex.Core.DAL.Managers;
+using Evvavex.Core.Domain;
 
 namespace LorleRix.Helpers
 {
@@ -388,7 +391,7 @@ namespace LorleRix.Helpers
                 bool result = false;
                 using (var client = new WebClient())
                 {
-                    using (var stream = client.OpenRead("http://app.plugin-service.example"))
+                    using (var stream = client.OpenRead(Evvavex.Core.Configuration.CoreSettings.PluginServiceUrl))
                     {
                         result = true;
                     }
@@ -450,6 +453,206 @@ namespace LorleRix.Helpers
                 {"DISPUTE RESOLVED","17"},
             };
             return csd;
+        }
+        #endregion
+
+        #region Sheet Methods
+
+        /// <summary>
+        /// Row 2 headers of sheet columns A to AV, in the order UpdateAndSyncManager renders them.
+        /// Column 45 must read "Contact UID".
+        /// </summary>
+        private static readonly string[] CampaignHeaders =
+        {
+            "First Name", "Last Name", "Email", "Alternate Email", "Title", "Department", "Contact Number", "Fax Number",
+            "Website", "Company Name", "Revenue", "Team Size", "Bed Count", "AUM", "Type", "Specialties", "Vertical",
+            "Domain 1", "Domain 2", "Founded Year", "Company Source", "Contact Source", "Address", "City", "State", "Zip",
+            "Country", "Lead Status", "Initial Contact", "First Followup", "Second Followup", "Third Followup",
+            "Fourth Followup", "Fifth Followup", "Sixth Followup", "Seventh Followup", "Eighth Followup", "Ninth Followup",
+            "Tenth Followup", "Eleventh Followup", "Bounce", "First Response", "Second Response", "Draft UID",
+            "Contact UID", "Local UID", "Created At", "Updated At"
+        };
+
+        internal static void SetProtection(Microsoft.Office.Interop.Excel.Worksheet worksheet, bool protect)
+        {
+            try
+            {
+                if (protect)
+                {
+                    worksheet.Protect();
+                }
+                else
+                {
+                    worksheet.Unprotect();
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss SetProtection method : \r\n" + ex);
+            }
+        }
+
+        /// <summary>
+        /// The filter sits on the column header row 2.
+        /// </summary>
+        internal static void SetCampaignContactsSheetAutoFilter(Microsoft.Office.Interop.Excel.Worksheet worksheet, bool autoFilter)
+        {
+            try
+            {
+                if (!autoFilter)
+                {
+                    worksheet.AutoFilterMode = false;
+                }
+                else if (!worksheet.AutoFilterMode)
+                {
+                    worksheet.Range["A2", "AV2"].AutoFilter();
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss SetCampaignContactsSheetAutoFilter method : \r\n" + ex);
+            }
+        }
+
+        internal static void SetTextintoExcel(Microsoft.Office.Interop.Excel.Worksheet worksheet, string cell, string text)
+        {
+            try
+            {
+                worksheet.Range[cell].Value2 = text;
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss SetTextintoExcel method : \r\n" + ex);
+            }
+        }
+
+        /// <summary>
+        /// Row 1 starts with the campaign's name, row 2 gets the column headers.
+        /// </summary>
+        internal static void AddCampaignHeaderRow(Microsoft.Office.Interop.Excel.Worksheet worksheet)
+        {
+            try
+            {
+                PluginManager pluginManager = GetPluginManager(worksheet);
+                campaign current = new CampaignManager().GetByCampaignId(pluginManager.ConnectionString, pluginManager.CampUID);
+                worksheet.Range["A1"].Value2 = current != null ? current.campaign_name : pluginManager.CampUID;
+                object[,] headers = new object[1, CampaignHeaders.Length];
+                for (int column = 0; column < CampaignHeaders.Length; column++)
+                {
+                    headers[0, column] = CampaignHeaders[column];
+                }
+                worksheet.Range["A2", "AV2"].Value2 = headers;
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss AddCampaignHeaderRow method : \r\n" + ex);
+            }
+        }
+
+        /// <summary>
+        /// Rewrites the rows from 3 with the live contacts updated between the two dates
+        /// (yyyy-MM-dd, both days included), oldest first: the contact fields, Contact UID, Local
+        /// UID and the two dates.
+        /// </summary>
+        internal static void AddDatafromDBtoExcel(Microsoft.Office.Interop.Excel.Worksheet worksheet, string weekStart, string weekEnd)
+        {
+            try
+            {
+                PluginManager pluginManager = GetPluginManager(worksheet);
+                DateTime start = DateTime.Parse(weekStart, CultureInfo.InvariantCulture);
+                DateTime end = DateTime.Parse(weekEnd, CultureInfo.InvariantCulture).AddDays(1);
+                List<contact> contacts = new ContactManager().GetAll(pluginManager.ConnectionString)
+                    .Where(c => c.soft_delete == 0 && c.updated_at >= start && c.updated_at < end).OrderBy(c => c.created_at).ToList();
+                // Earlier rows are removed first, so none stays below the week's rows.
+                worksheet.Range["A3", "A" + worksheet.Rows.Count].EntireRow.Delete(XlDirection.xlUp);
+                if (contacts.Count > 0)
+                {
+                    List<string> columns = Evvavex.Core.Helpers.Utility.GetDBColumnNames();
+                    object[,] items = new object[contacts.Count, 48];
+                    for (int row = 0; row < contacts.Count; row++)
+                    {
+                        for (int column = 0; column < columns.Count; column++)
+                        {
+                            items[row, column] = typeof(contact).GetProperty(columns[column]).GetValue(contacts[row]);
+                        }
+                        items[row, 44] = contacts[row].contact_UID;
+                        items[row, 45] = contacts[row].local_UID;
+                        items[row, 46] = FormatDateTime(contacts[row].created_at.ToString());
+                        items[row, 47] = FormatDateTime(contacts[row].updated_at.ToString());
+                    }
+                    worksheet.Range[worksheet.Cells[3, 1], worksheet.Cells[contacts.Count + 2, 48]].Value2 = items;
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss AddDatafromDBtoExcel method : \r\n" + ex);
+            }
+        }
+
+        /// <summary>
+        /// Monday of the current week.
+        /// </summary>
+        internal static string GetWeekStartDateInString()
+        {
+            DateTime today = DateTime.Today;
+            return today.AddDays(-(((int)today.DayOfWeek + 6) % 7)).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Sunday of the current week.
+        /// </summary>
+        internal static string GetWeekEndDateInString()
+        {
+            return DateTime.Parse(GetWeekStartDateInString(), CultureInfo.InvariantCulture).AddDays(6).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Sorts the contact rows from row 3 by their latest date among Initial Contact and the
+        /// eleven follow-ups, least recently contacted first; contacts never reached go last. The
+        /// key is put in column AW for the sort and cleared after it, so rows keep their colours.
+        /// </summary>
+        internal static void SortContactsBasedOnLastContactDate(Microsoft.Office.Interop.Excel.Worksheet worksheet)
+        {
+            try
+            {
+                Range usedRange = worksheet.UsedRange;
+                int lastRow = usedRange.Row + usedRange.Rows.Count - 1;
+                if (lastRow < 4)
+                {
+                    return;
+                }
+                object[,] dates = (object[,])worksheet.Range[worksheet.Cells[3, 29], worksheet.Cells[lastRow, 40]].Value2;
+                object[,] keys = new object[lastRow - 2, 1];
+                for (int row = 1; row <= lastRow - 2; row++)
+                {
+                    DateTime? lastContact = null;
+                    for (int column = 1; column <= 12; column++)
+                    {
+                        DateTime date;
+                        if (dates[row, column] != null && DateTime.TryParse(dates[row, column].ToString(), out date) && (lastContact == null || date > lastContact))
+                        {
+                            lastContact = date;
+                        }
+                    }
+                    keys[row - 1, 0] = lastContact.HasValue ? (object)lastContact.Value.ToOADate() : null;
+                }
+                Range keyRange = worksheet.Range[worksheet.Cells[3, 49], worksheet.Cells[lastRow, 49]];
+                keyRange.Value2 = keys;
+                Range block = worksheet.Range[worksheet.Cells[3, 1], worksheet.Cells[lastRow, 49]];
+                block.Sort(block.Columns[49, System.Type.Missing], XlSortOrder.xlAscending, System.Type.Missing, System.Type.Missing, XlSortOrder.xlAscending,
+                    System.Type.Missing, XlSortOrder.xlAscending, XlYesNoGuess.xlNo, System.Type.Missing, System.Type.Missing,
+                    XlSortOrientation.xlSortColumns, XlSortMethod.xlPinYin, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal, XlSortDataOption.xlSortNormal);
+                keyRange.Value2 = new object[lastRow - 2, 1];
+            }
+            catch (Exception ex)
+            {
+                logger.Info("Exception in Utilities Calss SortContactsBasedOnLastContactDate method : \r\n" + ex);
+            }
+        }
+
+        private static PluginManager GetPluginManager(Microsoft.Office.Interop.Excel.Worksheet worksheet)
+        {
+            return Globals.ThisAddIn.WorkbooksDictionay.Values.First(d => d.CAMPSheetWrapper.GetSheet() == worksheet).PluginManager;
         }
         #endregion
 

@@ -1,4 +1,3 @@
-using Evvavex.Core.Enums;
 using System.ComponentModel;
 using System.Diagnostics.Eventing.Reader;
 using Evvavex.Core.Domain;

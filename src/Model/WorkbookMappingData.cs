@@ -14,6 +14,7 @@ namespace LorleRix.Model
         public ActiveSheetWrapper CAMPSheetWrapper { get; set; }
         public ActiveSheetWrapper DNCSheetWrapper { get; set; }
         public PluginManager PluginManager { get; set; }
+        public Microsoft.Office.Tools.CustomTaskPane TaskPane { get; set; }
         public int EmployeeID { get; set; }
         public string CampUID { get; set; }
       

@@ -5,7 +5,6 @@ using System.Web;
 
 using Evvavex.Core.DAL.Util;
 using GalaSoft.MvvmLight;
-using Evvavex.Core.Repository;
 using Evvavex.Core.Model;
 using Evvavex.Core.Services;
 using Evvavex.Core.Services.Interfaces;

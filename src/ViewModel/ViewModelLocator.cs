@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 using Evvavex.Core.DAL.Interfaces.Managers;
 using Evvavex.Core.DAL.Managers;
@@ -15,6 +15,16 @@ namespace LorleRix.ViewModel
     /// </summary>
     public class ViewModelLocator
     {
+        private static ViewModelLocator _instance;
+
+        /// <summary>
+        /// The one locator the views bind to; registering twice with SimpleIoc would throw.
+        /// </summary>
+        public static ViewModelLocator Instance
+        {
+            get { return _instance ?? (_instance = new ViewModelLocator()); }
+        }
+
         public ViewModelLocator()
         {
             // CommonServiceLocator resolves through SimpleIoc, so the properties below use the
@@ -39,6 +49,7 @@ namespace LorleRix.ViewModel
             SimpleIoc.Default.Register<HomeViewModel>();
             SimpleIoc.Default.Register<LogoutControlViewModel>();
             SimpleIoc.Default.Register<MainTabViewModel>();
+            SimpleIoc.Default.Register<ActivityControlViewModel>();
             SimpleIoc.Default.Register<MainViewModel>();
         }
 
@@ -99,8 +110,6 @@ namespace LorleRix.ViewModel
         {
             get
             {
-                // ActivityControlViewModel and LqpViewModel are not registered above; LqpViewModel
-                // also needs a ViewContext constructor argument that is not registered.
                 return ServiceLocator.Current.GetInstance<ActivityControlViewModel>(Guid.NewGuid().ToString());
             }
         }
@@ -108,6 +117,8 @@ namespace LorleRix.ViewModel
         {
             get
             {
+                // LqpViewModel is not registered: it needs a ViewContext constructor argument, so
+                // HomeView builds it for its own context.
                 return ServiceLocator.Current.GetInstance<LqpViewModel>(Guid.NewGuid().ToString());
             }
         }

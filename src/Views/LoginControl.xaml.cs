@@ -44,5 +44,12 @@ namespace LorleRix.Views {
         public LoginControl() {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// PasswordBox.Password cannot be bound, so each change hands the box to the view model.
+        /// </summary>
+        private void passwordText_PasswordChanged(object sender, RoutedEventArgs e) {
+            ((LoginViewModel)DataContext).PasswordChangedCommand.Execute(passwordText);
+        }
     }
 }

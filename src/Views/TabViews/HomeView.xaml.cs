@@ -66,6 +66,7 @@ namespace LorleRix.Views.TabViews {
 
         private void AllLqp_Click(object sender, RoutedEventArgs e)
         {
+            updateLqpViewModelViewContext(ViewContext);
             ShowLqpPanel();
         }
 
