@@ -119,8 +119,8 @@ namespace LorleRix.Tests
             var contacts = new ContactManager();
             contacts.SaveAll(data.PluginManager.ConnectionString, "CAMP-FILL", new[]
             {
-                new contact { contact_UID = "C-OLD", email = "old@a.example", created_at = DateTime.UtcNow.AddDays(-30), updated_at = DateTime.UtcNow.AddDays(-30) },
-                new contact { contact_UID = "C-NEW", email = "new@a.example", first_name = "Nina", created_at = DateTime.UtcNow, updated_at = DateTime.UtcNow }
+                new contact { contact_UID = "C-OLD", email = "old@acme.example", created_at = DateTime.UtcNow.AddDays(-30), updated_at = DateTime.UtcNow.AddDays(-30) },
+                new contact { contact_UID = "C-NEW", email = "new@acme.example", first_name = "Nina", created_at = DateTime.UtcNow, updated_at = DateTime.UtcNow }
             });
 
             Utilities.SetProtection(sheet, false);

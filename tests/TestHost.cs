@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Evvavex.Core.BusinessLogic;
 using LorleRix;
+using LorleRix.BusinessLogic;
 using LorleRix.Model;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Tools.Excel;
@@ -62,6 +63,18 @@ namespace LorleRix.Tests
             Workbook workbook = CampaignWorkbook(employeeId, campUID);
             Excel.ActivateWorkbook(workbook);
             return AddIn.WorkbooksDictionay[workbook];
+        }
+
+        /// <summary>
+        /// An UpdateAndSyncManager bound to the workbook's employee and campaign, as UpdateAndSync
+        /// binds it. Under Mono that call goes no further than the sheet scan, whose body names a
+        /// WPF message box.
+        /// </summary>
+        public static UpdateAndSyncManager SyncManagerFor(WorkbookMappingData data)
+        {
+            var manager = new UpdateAndSyncManager();
+            manager.UpdateAndSync(data.EmployeeID, data.CampUID);
+            return manager;
         }
 
         public static void StartService()
