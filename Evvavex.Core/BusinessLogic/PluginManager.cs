@@ -165,12 +165,12 @@ namespace Evvavex.Core.BusinessLogic
                 object uid;
                 item.contact_UID = row.TryGetValue("Contact_UID", out uid) && uid != null ? uid.ToString() : null;
                 item.updated_at = DateTime.UtcNow;
-                object id = item.contact_UID != null
-                    ? Database.Scalar(ConnectionString, "SELECT id FROM contacts WHERE contact_UID = @uid", "@uid", item.contact_UID)
-                    : Database.Scalar(ConnectionString, "SELECT id FROM contacts WHERE contact_UID IS NULL AND email IS @email ORDER BY id LIMIT 1", "@email", item.email);
+                long? id = item.contact_UID != null
+                    ? contactManager.GetIdByContactUID(ConnectionString, item.contact_UID)
+                    : contactManager.GetUnsyncedIdByEmail(ConnectionString, item.email);
                 if (id != null)
                 {
-                    item.id = Convert.ToInt64(id);
+                    item.id = id.Value;
                     contactManager.Update(ConnectionString, item, columns.Concat(new[] { "updated_at" }),
                         item.contact_UID != null ? "is_updated = 1" : "is_valid = 1, soft_delete = 0");
                 }
@@ -357,12 +357,13 @@ namespace Evvavex.Core.BusinessLogic
         public void UpdateContactStatusToLocalDB(int empId, string campUID)
         {
             var statuses = PluginServiceClient.Get<List<campaign_contact>>("/api/campaigns/" + PluginServiceClient.Query(campUID) + "/contact-statuses?employee_id=" + empId, Token);
+            var contactManager = new ContactManager();
             foreach (campaign_contact status in statuses ?? new List<campaign_contact>())
             {
-                object id = Database.Scalar(ConnectionString, "SELECT id FROM contacts WHERE contact_UID = @uid", "@uid", status.contact_UID);
+                long? id = contactManager.GetIdByContactUID(ConnectionString, status.contact_UID);
                 if (id != null)
                 {
-                    status.contact_id = Convert.ToInt64(id);
+                    status.contact_id = id.Value;
                     Database.Execute(ConnectionString, "DELETE FROM campaign_contacts WHERE contact_id = @id", "@id", status.contact_id);
                     Database.Insert(ConnectionString, "campaign_contacts", status, StatusColumns);
                 }

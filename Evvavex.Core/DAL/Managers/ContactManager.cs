@@ -57,17 +57,38 @@ namespace Evvavex.Core.DAL.Managers
             {
                 item.campaign_UID = item.campaign_UID ?? campUID;
                 item.color_code = string.IsNullOrEmpty(item.color_code) ? DefaultColorCode : item.color_code;
-                object id = Database.Scalar(connectionString, "SELECT id FROM contacts WHERE contact_UID = @uid", "@uid", item.contact_UID);
+                long? id = GetIdByContactUID(connectionString, item.contact_UID);
                 if (id == null)
                 {
                     item.id = Database.Insert(connectionString, "contacts", item, Columns);
                 }
                 else
                 {
-                    item.id = Convert.ToInt64(id);
+                    item.id = id.Value;
                     Update(connectionString, item, Columns.Where(c => c != "local_UID" && c != "is_valid"), "is_updated = 0");
                 }
             }
+        }
+
+        /// <summary>
+        /// The local id of the contact with this contact_UID, null when none is held.
+        /// </summary>
+        public long? GetIdByContactUID(string connectionString, string contactUID)
+        {
+            return Id(Database.Scalar(connectionString, "SELECT id FROM contacts WHERE contact_UID = @uid", "@uid", contactUID));
+        }
+
+        /// <summary>
+        /// The oldest unsynced contact with this e-mail, null when there is none.
+        /// </summary>
+        public long? GetUnsyncedIdByEmail(string connectionString, string email)
+        {
+            return Id(Database.Scalar(connectionString, "SELECT id FROM contacts WHERE contact_UID IS NULL AND email IS @email ORDER BY id LIMIT 1", "@email", email));
+        }
+
+        private static long? Id(object id)
+        {
+            return id == null ? (long?)null : Convert.ToInt64(id);
         }
 
         /// <summary>
