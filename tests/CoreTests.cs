@@ -102,6 +102,8 @@ namespace LorleRix.Tests
         {
             var pluginManager = new PluginManager(TestHost.NewEmployeeId(), "CAMP-SESSION");
             Assert.Equal("0", pluginManager.GetLastSyncTimeFromDB());
+            pluginManager.SaveLastSync(pluginManager.GetLastSyncTimeFromDB());
+            Assert.Equal(DateTime.MinValue, pluginManager.LastSyncDateTime);
             FirstLoginEvent raised = null;
             pluginManager.OnLogin += (sender, e) => raised = e;
             pluginManager.UserInfo = new User { Token = "token" };

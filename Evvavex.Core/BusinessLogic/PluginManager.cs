@@ -111,11 +111,12 @@ namespace Evvavex.Core.BusinessLogic
         }
 
         /// <summary>
-        /// Takes a stored sync time (UTC) as the point the next fetch starts from; null fetches all.
+        /// Takes a stored sync time (UTC) as the point the next fetch starts from; null or "0" (no
+        /// sync yet) fetches all.
         /// </summary>
         public void SaveLastSync(string syncTime)
         {
-            LastSyncDateTime = string.IsNullOrEmpty(syncTime) ? DateTime.MinValue
+            LastSyncDateTime = string.IsNullOrEmpty(syncTime) || syncTime == "0" ? DateTime.MinValue
                 : DateTime.Parse(syncTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
         }
 
