@@ -58,6 +58,19 @@ namespace LorleRix.Tests
         }
 
         [Fact]
+        public void AFirstSignInStoresTheCampaignsDncListForTheDncCheck()
+        {
+            WorkbookMappingData data = TestHost.Register(TestHost.NewEmployeeId(), "CAMP-1001");
+            data.PluginManager.UserInfo = new UserService().Login("ann@sales.example", "ann-pass-1", 0, null);
+            var manager = new UpdateAndSyncManager();
+
+            manager.UpdateDb(data.EmployeeID, data.CampUID);
+
+            Assert.Equal(3, new DncManager().GetAll(data.PluginManager.ConnectionString, "CAMP-1001").Count());
+            Assert.True(manager.passValuesTODNcCheck(data.EmployeeID, data.CampUID, "peter@umbrella.example", "", "", ""));
+        }
+
+        [Fact]
         public void TheLocalCopyStaysInStepWithTheService()
         {
             WorkbookMappingData data = TestHost.Register(TestHost.NewEmployeeId(), "CAMP-1001");

@@ -252,7 +252,7 @@ namespace Evvavex.Core.BusinessLogic
         }
 
         /// <summary>
-        /// True when a given value is on the DNC list: the e-mail itself, the domain of either
+        /// True when a given value is on the campaign's DNC list: the e-mail itself, the domain of either
         /// e-mail or of the website, the website, or the company name (case-insensitive). Empty
         /// values are not checked.
         /// </summary>
@@ -280,7 +280,9 @@ namespace Evvavex.Core.BusinessLogic
             {
                 return false;
             }
-            return Convert.ToInt64(Database.Scalar(ConnectionString, "SELECT count(*) FROM dnc WHERE " + string.Join(" OR ", conditions), parameters.ToArray())) > 0;
+            parameters.Add("@uid");
+            parameters.Add(CampUID);
+            return Convert.ToInt64(Database.Scalar(ConnectionString, "SELECT count(*) FROM dnc WHERE campaign_UID = @uid AND (" + string.Join(" OR ", conditions) + ")", parameters.ToArray())) > 0;
         }
 
         /// <summary>

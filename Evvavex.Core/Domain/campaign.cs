@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Evvavex.Core.JSON;
 
 namespace Evvavex.Core.Domain
 {
     /// <summary>
-    /// A campaign with its targets, its counters and its lead qualification profiles, as the
-    /// plugin service sends it and the campaigns table holds it.
+    /// A campaign with its targets, its counters, its lead qualification profiles and its DNC
+    /// list, as the plugin service sends it and the campaigns table holds it.
     /// </summary>
     public class campaign
     {
@@ -34,6 +35,7 @@ namespace Evvavex.Core.Domain
         public List<contact> contacts { get; set; } = new List<contact>();
         public List<campaign_contact> campaign_contacts { get; set; } = new List<campaign_contact>();
         public List<lqp> lqps { get; set; } = new List<lqp>();
+        public List<JsonDnc> dncs { get; set; }
     }
 
     /// <summary>

@@ -176,6 +176,7 @@ namespace PluginService
                     if (!(c["lqps"] is JArray)) c["lqps"] = new JArray();
                     c["contacts"] = new JArray();
                     c["campaign_contacts"] = new JArray();
+                    c["dncs"] = Dncs(uid);
                     c["number_of_contacts"] = own.Count;
                     c["current_contact_created"] = own.Count(x => Date(Str(x, "created_at")) >= today);
                     c["weekly_contact_created"] = own.Count(x => Date(Str(x, "created_at")) >= monday);

@@ -7,7 +7,7 @@ namespace Evvavex.Core.DAL.Managers
 {
     /// <summary>
     /// Campaigns with their lqps in the local database. Saving a campaign also saves the contacts
-    /// it carries.
+    /// and the DNC list it carries.
     /// </summary>
     public class CampaignManager : ICampaignManager
     {
@@ -25,7 +25,8 @@ namespace Evvavex.Core.DAL.Managers
         };
 
         /// <summary>
-        /// Replaces each campaign (by campaign_UID) and its lqps, then stores its contacts.
+        /// Replaces each campaign (by campaign_UID) and its lqps, then stores its contacts and
+        /// replaces its DNC list when it carries one.
         /// </summary>
         public void SaveAll(string connectionString, IQueryable<campaign> campaigns)
         {
@@ -43,6 +44,10 @@ namespace Evvavex.Core.DAL.Managers
                 if (item.contacts != null && item.contacts.Count > 0)
                 {
                     new ContactManager().SaveAll(connectionString, item.campaign_UID, item.contacts);
+                }
+                if (item.dncs != null)
+                {
+                    new DncManager().ReplaceAll(connectionString, item.campaign_UID, item.dncs);
                 }
             }
         }
