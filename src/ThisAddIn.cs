@@ -282,12 +282,10 @@ namespace LorleRix
         {
             try
             {
-                foreach (var data in WorkbooksDictionay.Values.ToList())
+                WorkbookMappingData data = GetMappingData(Sh);
+                if (data != null)
                 {
-                    if (data.CAMPSheetWrapper.GetSheet() == Sh)
-                    {
-                        new LorleRix.BusinessLogic.UpdateAndSyncManager().UpdateExcel(Target.Row, Target.Column, data.EmployeeID, data.CampUID);
-                    }
+                    new LorleRix.BusinessLogic.UpdateAndSyncManager().UpdateExcel(Target.Row, Target.Column, data.EmployeeID, data.CampUID);
                 }
             }
             catch (Exception ex)

@@ -533,7 +533,7 @@ namespace LorleRix.Helpers
         {
             try
             {
-                PluginManager pluginManager = GetPluginManager(worksheet);
+                PluginManager pluginManager = GetMappingData(worksheet).PluginManager;
                 campaign current = new CampaignManager().GetByCampaignId(pluginManager.ConnectionString, pluginManager.CampUID);
                 worksheet.Range["A1"].Value2 = current != null ? current.campaign_name : pluginManager.CampUID;
                 object[,] headers = new object[1, CampaignHeaders.Length];
@@ -558,7 +558,7 @@ namespace LorleRix.Helpers
         {
             try
             {
-                PluginManager pluginManager = GetPluginManager(worksheet);
+                PluginManager pluginManager = GetMappingData(worksheet).PluginManager;
                 DateTime start = DateTime.Parse(weekStart, CultureInfo.InvariantCulture);
                 DateTime end = DateTime.Parse(weekEnd, CultureInfo.InvariantCulture).AddDays(1);
                 List<contact> contacts = new ContactManager().GetAll(pluginManager.ConnectionString)
@@ -650,9 +650,12 @@ namespace LorleRix.Helpers
             }
         }
 
-        private static PluginManager GetPluginManager(Microsoft.Office.Interop.Excel.Worksheet worksheet)
+        /// <summary>
+        /// The registered workbook whose campaign sheet this is, null for any other sheet.
+        /// </summary>
+        internal static WorkbookMappingData GetMappingData(object sheet)
         {
-            return Globals.ThisAddIn.WorkbooksDictionay.Values.First(d => d.CAMPSheetWrapper.GetSheet() == worksheet).PluginManager;
+            return Globals.ThisAddIn.WorkbooksDictionay.Values.FirstOrDefault(d => d.CAMPSheetWrapper.GetSheet() == sheet);
         }
         #endregion
 
