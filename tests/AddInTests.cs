@@ -146,6 +146,20 @@ namespace LorleRix.Tests
             Utilities.SetProtection(sheet, true);
             Assert.True(sheet.AutoFilterMode);
             Assert.True(sheet.ProtectContents);
+
+            // A stored follow-up day is shown as that day on a machine east of UTC too.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal(string.Format("{0:MMMM dd, yyyy}", new DateTime(2026, 3, 5)), Utilities.FormatDate("2026-03-05"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 }

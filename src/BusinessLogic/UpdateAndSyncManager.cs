@@ -122,6 +122,7 @@ namespace LorleRix.BusinessLogic
 
             catch (Exception ex)
             {
+                Utilities.GetPluginManager((int)_empID, _campID).SyncedProperly = false;
                 logger.Info("Exception in UpdateAndSyncManager Calss UpdateDb method : \r\n" + ex);
             }
 
@@ -889,10 +890,10 @@ namespace LorleRix.BusinessLogic
                     {
                         try
                         {
-                            // The query is ordered by color_code and filters on soft_delete = 0.
-                            // This order has to match GetDataToRender, because row rI here fills
-                            // columns 27-43 of the contact at array row rI.
-                            string campQuery = "SELECT  campcont.lead_status, ifnull(campcont.inital_contact,'') as inital_contact,ifnull(campcont.first_followup, '') as first_followup,ifnull(campcont.second_followup, '') as second_followup,ifnull(campcont.third_followup, '') as third_followup,ifnull(campcont.fourth_followup, '') as fourth_followup,ifnull(campcont.fifth_followup,'') as fifth_followup,ifnull(campcont.sixth_followup,'') as sixth_followup,ifnull(campcont.seventh_followup,'') as seventh_followup,ifnull(campcont.eighth_followup,'') as eighth_followup ,ifnull(campcont.ninth_followup,'') as ninth_followup,ifnull(campcont.tenth_followup,'') as tenth_followup,ifnull(campcont.eleventh_followup,'') as eleventh_followup,ifnull(campcont.bounce, '') as bounce ,ifnull(campcont.first_reponse, '') as first_reponse,ifnull(campcont.second_reponse,'') as second_reponse, ifnull(campcont.draft_UID, '') as draft_UID from contacts as cont left join campaign_contacts as campcont on cont.id = campcont.contact_id where cont.soft_delete = 0  order by cont.color_code  ; ";
+                            // The query is ordered by color_code, then id, and filters on
+                            // soft_delete = 0. This order has to match GetDataToRender, because row
+                            // rI here fills columns 27-43 of the contact at array row rI.
+                            string campQuery = "SELECT  campcont.lead_status, ifnull(campcont.inital_contact,'') as inital_contact,ifnull(campcont.first_followup, '') as first_followup,ifnull(campcont.second_followup, '') as second_followup,ifnull(campcont.third_followup, '') as third_followup,ifnull(campcont.fourth_followup, '') as fourth_followup,ifnull(campcont.fifth_followup,'') as fifth_followup,ifnull(campcont.sixth_followup,'') as sixth_followup,ifnull(campcont.seventh_followup,'') as seventh_followup,ifnull(campcont.eighth_followup,'') as eighth_followup ,ifnull(campcont.ninth_followup,'') as ninth_followup,ifnull(campcont.tenth_followup,'') as tenth_followup,ifnull(campcont.eleventh_followup,'') as eleventh_followup,ifnull(campcont.bounce, '') as bounce ,ifnull(campcont.first_reponse, '') as first_reponse,ifnull(campcont.second_reponse,'') as second_reponse, ifnull(campcont.draft_UID, '') as draft_UID from contacts as cont left join campaign_contacts as campcont on cont.id = campcont.contact_id where cont.soft_delete = 0  order by cont.color_code, cont.id  ; ";
 
                             logger.Info("Campaign contact query : " + campQuery);
 
@@ -1091,7 +1092,8 @@ namespace LorleRix.BusinessLogic
                     var dendCell = (Range)activeWorksheet.Cells[dCount, 4];
 
                     Range dRng = activeWorksheet.Range[dstartCell, dendCell];
-                    dRng.Value2 = dncItems;
+                    if (dRow > 0)
+                        dRng.Value2 = dncItems;
 
                     activeWorksheet.Protect();
                 }

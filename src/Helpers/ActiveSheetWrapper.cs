@@ -431,19 +431,21 @@ namespace LorleRix.Helpers
             {
                 UpdateActivityText("Exception Occured Please sync again");
                 Evvavex.Core.BusinessLogic.BugsnagManager.Instance.Notify(ex);
+                Utilities.GetPluginManager(_empId, _campId).SyncedProperly = false;
                 logger.Info("Exception in ActiveSheetWrapper Calss UnprotectExcel method : \r\n" + ex);
                 UpdateActivityText("");
             }
         }
 
         /// <summary>
-        /// Creates a new timer on each call. Elapsed fires on a thread-pool thread and repeats
-        /// until the timer is disabled.
+        /// Stops the previous timer and creates a new one. Elapsed fires on a thread-pool thread
+        /// and repeats until the timer is disabled.
         /// </summary>
         private void InitiateTimer()
         {
             try
             {
+                StopTimer();
                 aTimer = new System.Timers.Timer();
                 aTimer.Elapsed += OnTimedEvent;
                 if (ServerSyncTime != 0)

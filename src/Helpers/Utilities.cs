@@ -360,7 +360,8 @@ namespace LorleRix.Helpers
                 {
                     try
                     {
-                        DateTime result = DateTime.Parse(dateTime).ToUniversalTime();
+                        // Only a value with a zone is shifted to UTC; a date alone stays that day.
+                        DateTime result = DateTime.Parse(dateTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal);
                         // Month name comes from the current culture, e.g. "March 05, 2024" under
                         // en-US. Like FormatDateTime, unparseable text is returned as given.
                         return String.Format("{0:MMMM dd, yyyy}", result);

@@ -173,8 +173,7 @@ namespace LorleRix.ViewModel
                 }
                 else
                 {
-                    // When offline the busy indicator sent above stays active, since no inactive
-                    // message follows.
+                    Messenger.Default.Send(new ActivityMessage() { IsActive = false, Message = "" }, ViewContext);
                     System.Windows.MessageBox.Show("There is a netwrok issue ", "Network Issue", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                 }
 

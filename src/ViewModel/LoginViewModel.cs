@@ -188,6 +188,7 @@ namespace LorleRix.ViewModel
             catch (Exception ex)
             {
                 logger.Info("Exception in LoginViewModel Calss LogIn method : " + "\r\n" + ex);
+                System.Windows.MessageBox.Show("There is an netwrok issue or server is down ", "Network Issue", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
 
             }
         }

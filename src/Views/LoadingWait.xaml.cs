@@ -38,7 +38,7 @@ namespace LorleRix.Views
         private void Stop()
         {
             animationTimer.Stop();
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
             animationTimer.Tick -= HandleAnimationTick;
         }
 

@@ -22,11 +22,11 @@ namespace Evvavex.Core.DAL.Managers
 
         /// <summary>
         /// Live contacts in the order of the follow-up query that the render pairs them with: the
-        /// same join, filter and order by color_code.
+        /// same join, filter and order by color_code, then id.
         /// </summary>
         public IEnumerable<contact> GetDataToRender(string connectionString)
         {
-            return Database.Query<contact>(connectionString, "SELECT cont.* from contacts as cont left join campaign_contacts as campcont on cont.id = campcont.contact_id where cont.soft_delete = 0  order by cont.color_code  ; ");
+            return Database.Query<contact>(connectionString, "SELECT cont.* from contacts as cont left join campaign_contacts as campcont on cont.id = campcont.contact_id where cont.soft_delete = 0  order by cont.color_code, cont.id  ; ");
         }
 
         public IEnumerable<contact> GetAll(string connectionString)
