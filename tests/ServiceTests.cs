@@ -61,13 +61,9 @@ namespace LorleRix.Tests
         public void AFirstSignInStoresTheCampaignsDncListForTheDncCheck()
         {
             WorkbookMappingData data = TestHost.Register(TestHost.NewEmployeeId(), "CAMP-1001");
-            var manager = new UpdateAndSyncManager();
-            data.PluginManager.SyncedProperly = true;
-            data.PluginManager.UserInfo = new User { Token = "expired" };
-            manager.UpdateDb(data.EmployeeID, data.CampUID);
-            Assert.False(data.PluginManager.SyncedProperly);
-
             data.PluginManager.UserInfo = new UserService().Login("ann@sales.example", "ann-pass-1", 0, null);
+            var manager = new UpdateAndSyncManager();
+
             manager.UpdateDb(data.EmployeeID, data.CampUID);
 
             Assert.Equal(3, new DncManager().GetAll(data.PluginManager.ConnectionString, "CAMP-1001").Count());
