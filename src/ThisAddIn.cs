@@ -154,7 +154,7 @@ namespace LorleRix
                                     // unregistered.
                                     int empID = (int)(double)((range.Cells[4, 2] as Range).Value2);
                                     // The campaign UID is the first sheet's name.
-                                    string campUid = (string)((Worksheet)objSheets[1]).Name;
+                                    string campUid = ((Worksheet)objSheets[1]).Name;
                                     // If the same employee and campaign are already open in
                                     // another workbook, this one is left untagged and unprotected.
                                     foreach (var data in WorkbooksDictionay.Values)
@@ -204,7 +204,7 @@ namespace LorleRix
 
                                     var ViewContext = new ViewContext { EmployeeID = empID, CampUID = campUid };
                                     var mlHostControl = new MainLoginHostControl(ViewContext);
-                                    var customTaskPane = CustomTaskPanes.Add((MainLoginHostControl)mlHostControl, "EVVAVEX Excel v" + PluginVersion);
+                                    var customTaskPane = CustomTaskPanes.Add(mlHostControl, "EVVAVEX Excel v" + PluginVersion);
                                     customTaskPane.Width = Utilities.TaskPaneWidth;
                                     customTaskPane.DockPositionRestrict = MsoCTPDockPositionRestrict.msoCTPDockPositionRestrictNoChange;
                                     customTaskPane.Visible = true;

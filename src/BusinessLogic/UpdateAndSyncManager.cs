@@ -72,7 +72,7 @@ namespace LorleRix.BusinessLogic
 
                 // Fetch contacts from server 
                 List<campaign> campaigns = campService.FetchCampains(pluginManager);
-                List<contact> contactsFromServer = campService.FetchCampainContacts(pluginManager.CampUID, (double)pluginManager.EmployeeID, pluginManager.LastSyncDateTime, true, pluginManager.UserInfo.Token);
+                List<contact> contactsFromServer = campService.FetchCampainContacts(pluginManager.CampUID, pluginManager.EmployeeID, pluginManager.LastSyncDateTime, true, pluginManager.UserInfo.Token);
 
 
                 // Server contacts are added only when the matching campaign is in the fetched
@@ -571,7 +571,7 @@ namespace LorleRix.BusinessLogic
                     else
                     {
                         MessageBox.Show(passMessage, "Update cell value error!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        Range usedRange = ((Worksheet)(worksheet)).UsedRange;
+                        Range usedRange = worksheet.UsedRange;
                         (usedRange.Cells[row, column] as Range).Value2 = beforeVal;
                         beforeColor = System.Drawing.Color.Red;
                     }
@@ -699,7 +699,7 @@ namespace LorleRix.BusinessLogic
 
                 if (pluginManager.UserInfo != null)
                 {
-                    var contactsFromServer = campService.FetchCampainContacts(pluginManager.CampUID, (double)pluginManager.EmployeeID, pluginManager.LastSyncDateTime, false, pluginManager.UserInfo.Token);
+                    var contactsFromServer = campService.FetchCampainContacts(pluginManager.CampUID, pluginManager.EmployeeID, pluginManager.LastSyncDateTime, false, pluginManager.UserInfo.Token);
 
                     ContactManager cm = new ContactManager();
                     List<contact> localContacts = (from c in cm.GetAll(pluginManager.ConnectionString, pluginManager.CampUID) select c).ToList<contact>();
