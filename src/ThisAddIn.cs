@@ -85,7 +85,6 @@ namespace LorleRix
             {
                 if (WorkbooksDictionay.ContainsKey(Wb))
                 {
-                    var isLogout = WorkbooksDictionay[Wb].PluginManager.IsLogOut;
                     CustomTaskPanes.Remove(WorkbooksDictionay[Wb].TaskPane);
                     // The entry is removed before the tag is deleted, because once the tag is gone
                     // the comparer can no longer find the key.

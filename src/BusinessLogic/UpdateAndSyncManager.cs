@@ -105,7 +105,6 @@ namespace LorleRix.BusinessLogic
                 logger.Info("MMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMMM");
 
 
-                var excelTracker = new List<contact>();
 
                 // When the database has nothing to render, the contact sheet is left untouched,
                 // but the DNC sheet is still rebuilt.
@@ -340,7 +339,6 @@ namespace LorleRix.BusinessLogic
                 // written by UpdateExcel.
                 object[,] items = (object[,])range.Value[Type.Missing];
 
-                var singleContact = new List<object>();
 
                 // we need to run the rows from bottom to up
                 logger.Info("XXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXX Unsync contacts Start XXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXX");
@@ -406,7 +404,6 @@ namespace LorleRix.BusinessLogic
         /// </summary>
         public bool passValuesTODNcCheck(int empId, string campID, string email = "", string alternate_email = "", string website = "", string company_name = "")
         {
-            var retstatus = new Dictionary<string, object>();
             var pluginManager = Utilities.GetPluginManager(empId, campID);
 
             var isDnced = pluginManager.ValidateDNC(email, alternate_email, website, company_name);
@@ -432,7 +429,6 @@ namespace LorleRix.BusinessLogic
 
                 var columns = Evvavex.Core.Helpers.Utility.GetDBColumnNames();
 
-                System.Drawing.Color beforeColor = System.Drawing.Color.Blue;
                 if (uId != null)
                 {
                     // column is 1-based, so the DB column list must follow the sheet's column
@@ -565,15 +561,12 @@ namespace LorleRix.BusinessLogic
                         // When cellValue holds a valid e-mail, it is stored lower-cased and
                         // trimmed. Other columns are only trimmed.
                         pluginManager.UpdateSingleColumnToContact(columnName, cellValue.ToString().Trim(), uId);
-
-                        beforeColor = System.Drawing.Color.Blue;
                     }
                     else
                     {
                         MessageBox.Show(passMessage, "Update cell value error!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         Range usedRange = worksheet.UsedRange;
                         (usedRange.Cells[row, column] as Range).Value2 = beforeVal;
-                        beforeColor = System.Drawing.Color.Red;
                     }
 
 
@@ -703,7 +696,6 @@ namespace LorleRix.BusinessLogic
 
                     ContactManager cm = new ContactManager();
                     List<contact> localContacts = (from c in cm.GetAll(pluginManager.ConnectionString, pluginManager.CampUID) select c).ToList<contact>();
-                    var lastContactId = cm.GetLastId(pluginManager.ConnectionString);
                     List<contact> duplicateContacts = new List<contact>();
                     List<contact> contactsToWrite = new List<contact>();
                     if (contactsFromServer != null && contactsFromServer.Count > 0)
@@ -793,7 +785,6 @@ namespace LorleRix.BusinessLogic
                     activeWorksheet.Rows.Hidden = false;
 
                     int totRows = contacts.Count;
-                    int excCols = Evvavex.Core.Helpers.Utility.GetColumnNames().Count;
 
 
 
@@ -981,7 +972,6 @@ namespace LorleRix.BusinessLogic
 
                     // Update color code
                     var activeSheetcolr = Utilities.GetWorksheet((int)_empID, _campID);
-                    Range usedRangenw = activeSheetcolr.UsedRange;
                     foreach (KeyValuePair<int, Dictionary<string, string>> valuePairs in colorDict)
                     {
                         var startingRow = Convert.ToInt32(valuePairs.Value["min"]);
@@ -1054,7 +1044,6 @@ namespace LorleRix.BusinessLogic
                 var pluginManager = Utilities.GetPluginManager((int)employee_id, campID);
                 Worksheet activeWorksheet = Utilities.GetDncWorksheet(pluginManager.EmployeeID, pluginManager.CampUID);
 
-                Range oRng = activeWorksheet.UsedRange;
                 activeWorksheet.Unprotect();
                 var startRow = 2;
                 var endrow = activeWorksheet.Rows.Count;

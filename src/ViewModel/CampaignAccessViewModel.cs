@@ -193,7 +193,6 @@ namespace LorleRix.ViewModel
         {
             try
             {
-                var campaignSheet = Utilities.GetCampaignSheet(ViewContext);
                 PluginManager pluginManager = Utilities.GetPluginManager(ViewContext);
                 dynamic dynamic_obj = _userService.IsValidAccessCode(pluginManager.CampUID, AccessCode, CurrentUser.EmployeeId, pluginManager.UserInfo.Token);
                 if (dynamic_obj != null)
@@ -201,7 +200,6 @@ namespace LorleRix.ViewModel
                     // is_valid is read as a string and parsed, so the reply must hold "True" or
                     // "False" in some casing; any other text throws and is logged as false.
                     bool isValid = Convert.ToBoolean((string)dynamic_obj.is_valid);
-                    string message = string.Empty;
                     if (isValid)
                     {
                         // Login is reported to the plugin only after the code is accepted, passing

@@ -105,7 +105,6 @@ namespace LorleRix.ViewModel
         {
             try
             {
-                StringBuilder ressageBuilder = new StringBuilder();
                 if (!string.IsNullOrEmpty(Email) && !string.IsNullOrEmpty(Password))
                 {
                     return Utility.IsValidEmail(Email);

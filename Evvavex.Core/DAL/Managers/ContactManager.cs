@@ -40,14 +40,6 @@ namespace Evvavex.Core.DAL.Managers
         }
 
         /// <summary>
-        /// The highest contact id, 0 for an empty table.
-        /// </summary>
-        public long GetLastId(string connectionString)
-        {
-            return Convert.ToInt64(Database.Scalar(connectionString, "SELECT ifnull(max(id), 0) FROM contacts"));
-        }
-
-        /// <summary>
         /// Stores contacts from the service: a contact whose contact_UID is already held is
         /// overwritten with the service's copy, any other is added.
         /// </summary>
