@@ -201,8 +201,8 @@ namespace LorleRix
 
                                     var dncShetWrapper = new ActiveSheetWrapper((Worksheet)objSheets[2], empID, campUid);
 
-                                    var ViewContext = new ViewContext { EmployeeID = empID, CampUID = campUid };
-                                    var mlHostControl = new MainLoginHostControl(ViewContext);
+                                    var viewContext = new ViewContext { EmployeeID = empID, CampUID = campUid };
+                                    var mlHostControl = new MainLoginHostControl(viewContext);
                                     var customTaskPane = CustomTaskPanes.Add(mlHostControl, "EVVAVEX Excel v" + PluginVersion);
                                     customTaskPane.Width = Utilities.TaskPaneWidth;
                                     customTaskPane.DockPositionRestrict = MsoCTPDockPositionRestrict.msoCTPDockPositionRestrictNoChange;

@@ -346,11 +346,11 @@ namespace LorleRix.BusinessLogic
                 // items is the 1-based array Excel returns for the A:AV block. [2,45] is the
                 // header cell of the Contact UID column in row 2. If it does not read "Contact
                 // UID", its text is logged and shown, but the scan still goes on using column 45.
-                string contactUid_45 = items[2, 45].ToString();
-                if (contactUid_45 != "Contact UID")
+                string contactUidHeader = items[2, 45].ToString();
+                if (contactUidHeader != "Contact UID")
                 {
-                    logger.Info("45th column name in excel sheet : " + contactUid_45);
-                    MessageBox.Show(contactUid_45);
+                    logger.Info("45th column name in excel sheet : " + contactUidHeader);
+                    MessageBox.Show(contactUidHeader);
                 }
 
 
@@ -898,15 +898,15 @@ namespace LorleRix.BusinessLogic
                             while (myReader.Read())
                             {
                                 //get key by value 
-                                var dictvalueCurr1 = Utilities.evvavexLeadsStatusDict();
+                                var leadStatusDict = Utilities.evvavexLeadsStatusDict();
                                 string leadstatus = null;
 
                                 // The status text is mapped back to its key. When no entry
                                 // matches, FirstOrDefault gives a default pair and the key is
                                 // null, so the cell is left empty.
-                                var item1 = dictvalueCurr1.Where(p => p.Value == myReader["lead_status"].ToString()).FirstOrDefault();
+                                var leadStatusEntry = leadStatusDict.Where(p => p.Value == myReader["lead_status"].ToString()).FirstOrDefault();
 
-                                leadstatus = item1.Key;
+                                leadstatus = leadStatusEntry.Key;
                                 items[rI, 27] = leadstatus;
                                 items[rI, 28] = Utilities.FormatDate(myReader["inital_contact"].ToString());
                                 items[rI, 29] = Utilities.FormatDate(myReader["first_followup"].ToString());
@@ -1133,21 +1133,21 @@ namespace LorleRix.BusinessLogic
                 sheet.Cells.HorizontalAlignment = XlHAlign.xlHAlignCenter;
 
                 // Campaign  header style
-                Range cell = (Range)(usedRange.Rows[1]);
-                cell.HorizontalAlignment = XlHAlign.xlHAlignCenter;
-                cell.VerticalAlignment = XlHAlign.xlHAlignCenter;
-                cell.Rows.RowHeight = 25;
-                cell.Borders.LineStyle = XlLineStyle.xlContinuous;
-                cell.Font.Bold = false;
+                Range campaignHeaderRow = (Range)(usedRange.Rows[1]);
+                campaignHeaderRow.HorizontalAlignment = XlHAlign.xlHAlignCenter;
+                campaignHeaderRow.VerticalAlignment = XlHAlign.xlHAlignCenter;
+                campaignHeaderRow.Rows.RowHeight = 25;
+                campaignHeaderRow.Borders.LineStyle = XlLineStyle.xlContinuous;
+                campaignHeaderRow.Font.Bold = false;
 
                 // Table header style row 2
-                Range cell1 = (Range)(usedRange.Rows[2]);
-                cell1.HorizontalAlignment = XlHAlign.xlHAlignCenter;
-                cell1.VerticalAlignment = XlHAlign.xlHAlignCenter;
-                cell1.Rows.RowHeight = 25;
-                cell1.Borders.LineStyle = XlLineStyle.xlContinuous;
-                cell1.Font.Bold = false;
-                cell1.Interior.Color = System.Drawing.Color.LightGray;
+                Range tableHeaderRow = (Range)(usedRange.Rows[2]);
+                tableHeaderRow.HorizontalAlignment = XlHAlign.xlHAlignCenter;
+                tableHeaderRow.VerticalAlignment = XlHAlign.xlHAlignCenter;
+                tableHeaderRow.Rows.RowHeight = 25;
+                tableHeaderRow.Borders.LineStyle = XlLineStyle.xlContinuous;
+                tableHeaderRow.Font.Bold = false;
+                tableHeaderRow.Interior.Color = System.Drawing.Color.LightGray;
 
                 sheet.Cells.ClearHyperlinks();
             }

@@ -101,12 +101,12 @@ namespace LorleRix.Helpers
                 logger.Info(line);
                 logger.Info("Manual Sync Started at : " + DateTime.UtcNow);
                 DateTime SyncStartTime = DateTime.UtcNow;
-                PluginManager pluginManager1;
+                PluginManager pluginManager;
                 // The manager is looked up by employee and campaign each time rather than taken
                 // from the sender.
-                pluginManager1 = Utilities.GetPluginManager(_empId, _campId);
-                int currentEmployeeIDFromUI = pluginManager1.EmployeeID;
-                var currentCampaignUID = pluginManager1.CampUID;
+                pluginManager = Utilities.GetPluginManager(_empId, _campId);
+                int currentEmployeeID = pluginManager.EmployeeID;
+                var currentCampaignUID = pluginManager.CampUID;
                 logger.Info("BBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBB   CAMPUID  BBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBB");
                 logger.Info("Current campaign UID : "+ currentCampaignUID);
                 logger.Info("BBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBB   CAMPUID  BBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBBB");
@@ -118,35 +118,35 @@ namespace LorleRix.Helpers
 
                         // The flag is set before the sync and read after it. Only a true value
                         // saves the sync time and records status 1.
-                        pluginManager1.SyncedProperly = true;
+                        pluginManager.SyncedProperly = true;
                         UpdateAndSyncManager updateAndSyncManager = new UpdateAndSyncManager();
                         // The DNC update runs synchronously on this thread before the awaited
                         // contact sync starts.
-                        updateAndSyncManager.UpdateDNCs(currentEmployeeIDFromUI, currentCampaignUID);
+                        updateAndSyncManager.UpdateDNCs(currentEmployeeID, currentCampaignUID);
                         UpdateActivityText("Syncing");
-                            await   UpdateAndSync(currentEmployeeIDFromUI, currentCampaignUID);
+                            await   UpdateAndSync(currentEmployeeID, currentCampaignUID);
                         UpdateActivityText("Sync Completed");
                         var viewContex = new ViewContext
                         {
-                            CampUID = pluginManager1.CampUID,
-                            EmployeeID = pluginManager1.EmployeeID
+                            CampUID = pluginManager.CampUID,
+                            EmployeeID = pluginManager.EmployeeID
                         };
                         // Messenger matches tokens with Equals, and ViewContext compares by value.
                         // A fresh instance therefore reaches views registered with an equal
                         // context. IsActive false hides the activity indicator.
                         Messenger.Default.Send(new ActivityMessage { IsActive = false }, viewContex);
 
-                        pluginManager1.LastSyncDateTime = DateTime.UtcNow;
+                        pluginManager.LastSyncDateTime = DateTime.UtcNow;
                         logger.Info(String.Format("Last Sync DateTime: {0}", DateTime.UtcNow));
                         DateTime utcTime = DateTime.UtcNow;
                         // This stores seconds, while the login sync stores minutes only (14:05:09
                         // here against 14:05 there).
                         string strUtcTime = utcTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        logger.Info("vvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvv       pluginManager.SyncedProperly : " + pluginManager1.SyncedProperly.ToString());
+                        logger.Info("vvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvvv       pluginManager.SyncedProperly : " + pluginManager.SyncedProperly.ToString());
                         int sync_status = 0;
-                        if (pluginManager1.SyncedProperly)
+                        if (pluginManager.SyncedProperly)
                         {
-                            pluginManager1.UpdateLastSyncTime(strUtcTime);
+                            pluginManager.UpdateLastSyncTime(strUtcTime);
                             logger.Info(line);
                             sync_status = 1;
                         }
@@ -159,7 +159,7 @@ namespace LorleRix.Helpers
                         DateTime SyncEndTime = DateTime.UtcNow;
                         // Status 1 means the flag stayed true and 0 means it did not. When an
                         // exception is thrown, no status row is written.
-                        pluginManager1.SyncStatusInsert("Manual Sync", SyncStartTime, SyncEndTime, sync_status);
+                        pluginManager.SyncStatusInsert("Manual Sync", SyncStartTime, SyncEndTime, sync_status);
                     }
                     catch (Exception ex)
                     {
@@ -175,8 +175,8 @@ namespace LorleRix.Helpers
                     // attempted and no status row is written.
                     var viewContex = new ViewContext
                     {
-                        CampUID = pluginManager1.CampUID,
-                        EmployeeID = pluginManager1.EmployeeID
+                        CampUID = pluginManager.CampUID,
+                        EmployeeID = pluginManager.EmployeeID
                     };
                     Messenger.Default.Send(new ActivityMessage { IsActive = false }, viewContex);
                     MessageBox.Show("There is an netwrok issue or server is down ", "Network Issue", MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -204,7 +204,7 @@ namespace LorleRix.Helpers
                 string   lastSyncTime = pluginManager.GetLastSyncTimeFromDB();
                 logger.Info("Last sync time value on login : " + lastSyncTime);
                  DateTime SyncStartTime = DateTime.UtcNow; 
-                int currentEmployeeIDFromUI = pluginManager.EmployeeID;
+                int currentEmployeeID = pluginManager.EmployeeID;
                 var currentCampaignUID = pluginManager.CampUID;
                 string sync_Type = string.Empty;
                 // The stored value "0" marks that no sync has happened yet. It is saved as null.
@@ -227,7 +227,7 @@ namespace LorleRix.Helpers
                 {
                    // If checkContactsCount returns true, the first-login path is cancelled. The
                    // sheet is then sorted rather than given headers and filled.
-                   if( updateAndSyncManager.checkContactsCount(currentEmployeeIDFromUI, currentCampaignUID))
+                   if( updateAndSyncManager.checkContactsCount(currentEmployeeID, currentCampaignUID))
                     {
                         e.IsFirstLogin = false;
                     }
@@ -253,7 +253,7 @@ namespace LorleRix.Helpers
                         // DNCs are only updated when this is not a first login.
                         if (!e.IsFirstLogin)
                         {
-                            updateAndSyncManager.UpdateDNCs(currentEmployeeIDFromUI, currentCampaignUID);
+                            updateAndSyncManager.UpdateDNCs(currentEmployeeID, currentCampaignUID);
                         }
                         // This also re-protects the sheet and starts the periodic timer.
                         await UnprotectExcel(e.IsFirstLogin, e.IsValidSheet);
@@ -471,9 +471,9 @@ namespace LorleRix.Helpers
             {
                 PluginManager pluginManager;
                 pluginManager = Utilities.GetPluginManager(_empId, _campId);
-                int currentEmployeeIDFromUI = pluginManager.EmployeeID;
+                int currentEmployeeID = pluginManager.EmployeeID;
                 var currentCampaignUID = pluginManager.CampUID;
-                    await UpdateAndSync(currentEmployeeIDFromUI, currentCampaignUID);
+                    await UpdateAndSync(currentEmployeeID, currentCampaignUID);
                     var viewContext = new ViewContext
                     {
                         CampUID = pluginManager.CampUID,
