@@ -327,7 +327,7 @@ namespace Evvavex.Core.BusinessLogic
         /// </summary>
         public void SyncLocalUpdatedDataToServer(List<contact> contacts)
         {
-            PluginServiceClient.Send<object>("PUT", ContactsPath(), contacts, Token);
+            PluginServiceClient.Send<object>("PUT", CampaignService.ContactsPath(CampUID, EmployeeID), contacts, Token);
             foreach (contact item in contacts)
             {
                 Database.Execute(ConnectionString, "UPDATE contacts SET is_updated = 0 WHERE id = @id", "@id", item.id);
@@ -343,7 +343,7 @@ namespace Evvavex.Core.BusinessLogic
             var contacts = Database.Query<contact>(ConnectionString, "SELECT * FROM contacts WHERE contact_UID IS NULL AND is_valid = 1 AND soft_delete = 0 ORDER BY id");
             if (contacts.Count > 0)
             {
-                var accepted = PluginServiceClient.Send<List<contact>>("POST", ContactsPath(), contacts, Token);
+                var accepted = PluginServiceClient.Send<List<contact>>("POST", CampaignService.ContactsPath(CampUID, EmployeeID), contacts, Token);
                 foreach (contact item in accepted ?? new List<contact>())
                 {
                     Database.Execute(ConnectionString, "UPDATE contacts SET contact_UID = @uid WHERE local_UID = @local AND contact_UID IS NULL",
@@ -390,11 +390,6 @@ namespace Evvavex.Core.BusinessLogic
             "fifth_followup", "sixth_followup", "seventh_followup", "eighth_followup", "ninth_followup", "tenth_followup",
             "eleventh_followup", "bounce", "first_reponse", "second_reponse", "draft_UID"
         };
-
-        private string ContactsPath()
-        {
-            return "/api/campaigns/" + PluginServiceClient.Query(CampUID) + "/contacts?employee_id=" + EmployeeID;
-        }
 
         private string GetInfo(string key)
         {

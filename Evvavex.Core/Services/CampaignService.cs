@@ -24,8 +24,16 @@ namespace Evvavex.Core.Services
         public List<contact> FetchCampainContacts(string campUID, double employeeId, DateTime lastSync, bool isLogin, string token)
         {
             string since = DateTime.SpecifyKind(lastSync, DateTimeKind.Utc).ToString("o", CultureInfo.InvariantCulture);
-            return PluginServiceClient.Get<List<contact>>("/api/campaigns/" + PluginServiceClient.Query(campUID) + "/contacts?employee_id=" + (int)employeeId
+            return PluginServiceClient.Get<List<contact>>(ContactsPath(campUID, (int)employeeId)
                 + "&since=" + PluginServiceClient.Query(since) + "&login=" + (isLogin ? "true" : "false"), token);
+        }
+
+        /// <summary>
+        /// The campaign's contacts as one employee sees them.
+        /// </summary>
+        internal static string ContactsPath(string campUID, int employeeId)
+        {
+            return "/api/campaigns/" + PluginServiceClient.Query(campUID) + "/contacts?employee_id=" + employeeId;
         }
     }
 }
